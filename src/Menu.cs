@@ -164,7 +164,7 @@ namespace LibDal
             GetDb().Close();
             if (ds != null && ds.Tables[0].Rows.Count > 0)
             {
-                if (ds.Tables[0].Rows[0][0] != null)
+                if (ds.Tables[0].Rows[0][0] != DBNull.Value)
                     return (byte[])ds.Tables[0].Rows[0][0];
                 else
                     return null;
@@ -570,6 +570,7 @@ namespace LibDal
             {
                 string sql = " delete from datamenu where menuid = @MenuID; ";
                 sql += " delete from menuoption where menuid = @MenuID ";
+                sql += "; delete from menutaste where menuid = @MenuID ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@MenuID", MenuID);
                 dCMD.ExecuteNonQuery();
@@ -790,7 +791,7 @@ namespace LibDal
             DataSet dsCount = new DataSet();
             dAdapterCount.Fill(dsCount);
             bool ret = false;
-            if (dsCount.Tables[0].Rows.Count > 0 && dsCount.Tables[0].Rows[0][0].ToString() == "0")
+            if (dsCount.Tables[0].Rows.Count > 0 && dsCount.Tables[0].Rows[0][0].ToString() != "0")
             {
                 ret = true;
             }
