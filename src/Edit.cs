@@ -505,15 +505,15 @@ namespace LibDal
             
         }
         /// <summary>
-        /// Gives fileName the largest sort id already in the folder, starting from 0, through
-        /// UpdatePage; with "a.html|0#b.html|3", c.html is appended as c.html|3 and shares the top
-        /// id, while an empty folder gives 0.
+        /// Gives fileName one more than the largest sort id already in the folder, through
+        /// UpdatePage; with "a.html|0#b.html|3", c.html is appended as c.html|4, while an empty
+        /// folder gives 0.
         /// </summary>
         public static bool AddToLast(string folder, string fileName)
         {
             try
             {
-                int sortId = 0;
+                int sortId = -1;
                 string pagesorts = GetSourceSort(folder);
                 if (pagesorts != null && pagesorts != "")
                 {
@@ -528,7 +528,7 @@ namespace LibDal
                         }
                     }
                 }
-                return UpdatePage(folder, fileName, sortId);
+                return UpdatePage(folder, fileName, sortId + 1);
             }
             catch (Exception)
             {

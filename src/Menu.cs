@@ -432,7 +432,7 @@ namespace LibDal
                 sql += " insert into datamenu(MenuID,MenuName,MenuNameEn,MenuUnit,MenuPrice,MenuDescription,MenuStuffs,MenuAssistant," +
                        " MenuTaste,MenuImage,MenuVisible,printer,defaultNumber,increase) values(@MenuID,@MenuName,@MenuNameEn,@MenuUnit,@MenuPrice," +
                        "@MenuDescription,@MenuStuffs,@MenuAssistant,@MenuTaste," + (MenuImage != null ? "@MenuImage" : "null") + ",'" +
-                       (MenuVisible ? "True" : "False") + "','" + printer.ToString() + "'," + defaultNumber.ToString() + "," + increase.ToString() + ") ; ";
+                       (MenuVisible ? "True" : "False") + "','" + printer.ToString() + "'," + defaultNumber.ToString(CultureInfo.InvariantCulture) + "," + increase.ToString(CultureInfo.InvariantCulture) + ") ; ";
                 for (int i = 0; i < Options.Count; i++)
                 {
                     sql += " insert into MenuOption(menuId,optionId) values(@MenuID,@Option" + i.ToString() + "); ";
@@ -498,8 +498,8 @@ namespace LibDal
                         "@MenuStuffs,MenuAssistant=@MenuAssistant,MenuTaste=@MenuTaste" +
                         ",MenuImage=@MenuImage,MenuVisible='" + (MenuVisible ? "True" : "False") +
                         "',printer=" + printer.ToString() +
-                        ",defaultnumber=" + defaultNumber.ToString() +
-                        ",increase=" + increase.ToString() +
+                        ",defaultnumber=" + defaultNumber.ToString(CultureInfo.InvariantCulture) +
+                        ",increase=" + increase.ToString(CultureInfo.InvariantCulture) +
                         " where menuid = @MenuID; ";
                 }
                 else
@@ -509,8 +509,8 @@ namespace LibDal
                             "@MenuStuffs,MenuAssistant=@MenuAssistant,MenuTaste=@MenuTaste" +
                             ",MenuVisible='" + (MenuVisible ? "True" : "False") +
                             "',printer=" + printer.ToString() +
-                            ",defaultnumber=" + defaultNumber.ToString() +
-                            ",increase=" + increase.ToString() +
+                            ",defaultnumber=" + defaultNumber.ToString(CultureInfo.InvariantCulture) +
+                            ",increase=" + increase.ToString(CultureInfo.InvariantCulture) +
                             " where menuid = @MenuID; ";
                 }
                 sql += " delete from menuoption where menuid = @MenuID ;";
@@ -681,8 +681,11 @@ namespace LibDal
             if (GetDb().State != System.Data.ConnectionState.Open)
                 GetDb().Open();
 
+            SQLiteTransaction tran = null;
             try
             {
+                // The header and its details are written together or not at all.
+                tran = GetDb().BeginTransaction();
                 string sql = "";
                 sql += " insert into MenuRecord(machinename,posttime,state,deskid,userid,personnumber) values(@machineName,'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','0',@deskid,@userid,@personnumber) ; ;  select last_insert_rowid(); ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
@@ -719,11 +722,13 @@ namespace LibDal
                 if (havedetail)
                     AddParam(dCMD, "@deskid", deskid);
                 dCMD.ExecuteNonQuery();
+                tran.Commit();
                 GetDb().Close();
                 return true;
             }
             catch
             {
+                tran?.Rollback();
                 GetDb().Close();
                 return false;
             }
@@ -738,8 +743,11 @@ namespace LibDal
             if (GetDb().State != System.Data.ConnectionState.Open)
                 GetDb().Open();
 
+            SQLiteTransaction tran = null;
             try
             {
+                // The payment and its records are written together or not at all.
+                tran = GetDb().BeginTransaction();
                 string sql = "";
                 sql += " insert into pay(paytime,deskid,userid,pay) values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',@deskid,@userid," + ToNumber(pay) + ") ;  select last_insert_rowid(); ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
@@ -772,11 +780,13 @@ namespace LibDal
                     dCMD.ExecuteNonQuery();
                 }
 
+                tran.Commit();
                 GetDb().Close();
                 return true;
             }
             catch
             {
+                tran?.Rollback();
                 GetDb().Close();
                 return false;
             }
@@ -1365,7 +1375,7 @@ namespace LibDal
                 DataSet ds = new DataSet();
                 dAdapter.Fill(ds);
                 string username = "";
-                if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 && ds.Tables[0].Rows[0]["password"].ToString().ToUpper() == GetMd5(password).ToUpper())
+                if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 && CheckPassword(password, ds.Tables[0].Rows[0]["password"].ToString()))
                     username = ds.Tables[0].Rows[0]["username"].ToString();
 
                 GetDb().Close();
@@ -1924,7 +1934,7 @@ namespace LibDal
                 dAdapterd.Fill(dsd);
                 if (dsd != null && dsd.Tables[0].Rows.Count > 0 && dsd.Tables[0].Rows[0][0].ToString() == "0")
                 {
-                    sql = "insert into usertable(userid, username, password) values(@userid,@username,'" + GetMd5(password) + "') ; select last_insert_rowid();";
+                    sql = "insert into usertable(userid, username, password) values(@userid,@username,'" + HashPassword(password) + "') ; select last_insert_rowid();";
                     SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                     AddParam(dCMD, "@userid", userid);
                     AddParam(dCMD, "@username", username);
@@ -1962,7 +1972,7 @@ namespace LibDal
             try
             {
                 string sql = "";
-                sql = "update usertable set password = '" + GetMd5(password) + "'  where id = " + id.ToString() + " ";
+                sql = "update usertable set password = '" + HashPassword(password) + "'  where id = " + id.ToString() + " ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 if (GetDb().State != System.Data.ConnectionState.Open)
                     GetDb().Open();
@@ -2301,6 +2311,29 @@ namespace LibDal
             }
             GetDb().Close();
             return ret;
+        }
+
+        /// <summary>
+        /// A salted PBKDF2 (SHA-256) hash, stored as hex salt and hash joined by '$'.
+        /// </summary>
+        private static string HashPassword(string plantext)
+        {
+            byte[] salt = RandomNumberGenerator.GetBytes(16);
+            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(plantext), salt, 100000, HashAlgorithmName.SHA256, 32);
+            return Convert.ToHexString(salt) + "$" + Convert.ToHexString(hash);
+        }
+
+        /// <summary>
+        /// Checks a password against a HashPassword value, or against an unsalted MD5 hash that
+        /// an older file still holds.
+        /// </summary>
+        private static bool CheckPassword(string plantext, string stored)
+        {
+            string[] parts = stored.Split('$');
+            if (parts.Length != 2)
+                return stored.ToUpper() == GetMd5(plantext).ToUpper();
+            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(plantext), Convert.FromHexString(parts[0]), 100000, HashAlgorithmName.SHA256, 32);
+            return CryptographicOperations.FixedTimeEquals(hash, Convert.FromHexString(parts[1]));
         }
 
         private static string GetMd5(string plantext)

@@ -27,7 +27,7 @@ namespace LibDal
         public static string DBFolder = "";
         /// <summary>
         /// Built once; if the database file is missing on first use, it stays empty and is never
-        /// reloaded.
+        /// reloaded, while a query that throws leaves it null to be loaded again.
         /// </summary>
         private static Hashtable Material;
 
@@ -90,11 +90,24 @@ namespace LibDal
                     GetDb().Open();
 
              
-                SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
-                SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
+                using SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
+                using SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
 
                 DataSet ds = new DataSet();
-                da.Fill(ds);
+                try
+                {
+                    da.Fill(ds);
+                }
+                catch
+                {
+                    // A failed load is tried again on the next call.
+                    Material = null;
+                    throw;
+                }
+                finally
+                {
+                    GetDb().Close();
+                }
 
                 if (ds != null)
                 {
@@ -108,8 +121,6 @@ namespace LibDal
                             Material[materialname] = code;
                     }
                 }
-
-                GetDb().Close();
             }
 
             return Material;
@@ -128,15 +139,20 @@ namespace LibDal
                 GetDb().Open();
 
 
-            SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
-            SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
+            using SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
+            using SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
 
             DataSet ds = new DataSet();
-            da.Fill(ds);
-
-            // Closing after the fill leaves the shared connection closed, so the next reader's
-            // state check opens it again.
-            GetDb().Close();
+            // Closing after the fill, or when it throws, leaves the shared connection closed, so
+            // the next reader's state check opens it again.
+            try
+            {
+                da.Fill(ds);
+            }
+            finally
+            {
+                GetDb().Close();
+            }
 
             return ds;
         }
@@ -153,13 +169,18 @@ namespace LibDal
                 GetDb().Open();
 
 
-            SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
-            SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
+            using SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
+            using SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
 
             DataSet ds = new DataSet();
-            da.Fill(ds);
-
-            GetDb().Close();
+            try
+            {
+                da.Fill(ds);
+            }
+            finally
+            {
+                GetDb().Close();
+            }
 
             return ds;
         }
@@ -176,13 +197,18 @@ namespace LibDal
                 GetDb().Open();
 
 
-            SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
-            SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
+            using SQLiteCommand strCommand = new SQLiteCommand(strSql, GetDb());
+            using SQLiteDataAdapter da = new SQLiteDataAdapter(strCommand);
 
             DataSet ds = new DataSet();
-            da.Fill(ds);
-
-            GetDb().Close();
+            try
+            {
+                da.Fill(ds);
+            }
+            finally
+            {
+                GetDb().Close();
+            }
 
             return ds;
         }

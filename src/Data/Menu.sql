@@ -16,7 +16,7 @@ CREATE TABLE payRecord([id] integer PRIMARY KEY AUTOINCREMENT, [payid] integer, 
 CREATE TABLE desktypetable([id] integer PRIMARY KEY AUTOINCREMENT, [desktypename] varchar(50), [orderid] integer);
 CREATE TABLE desktable([id] integer PRIMARY KEY AUTOINCREMENT, [deskid] varchar(30), [deskname] varchar(50), [desktype] integer, [orderid] integer,
   [state] varchar(1), [personnumber] integer);
-CREATE TABLE usertable([id] integer PRIMARY KEY AUTOINCREMENT, [userid] varchar(30), [username] varchar(50), [password] varchar(32));
+CREATE TABLE usertable([id] integer PRIMARY KEY AUTOINCREMENT, [userid] varchar(30), [username] varchar(50), [password] varchar(100));
 CREATE TABLE device([id] integer PRIMARY KEY AUTOINCREMENT, [machinename] varchar(50), [updateTime] varchar(19), [postCount] integer);
 CREATE TABLE DeviceInfo([id] integer PRIMARY KEY AUTOINCREMENT, [machinename] varchar(50), [updateTime] varchar(19), [pc] integer, [tc] integer,
   [pc2] integer, [tc2] integer, [info] text);

@@ -52,9 +52,9 @@ namespace LibDal.Tests
             Assert.Equal(-1, Edit.GetPageSortId("pages", "c.html"));
             Assert.True(Edit.UpdatePage("pages", "b.html", 5));
             Assert.True(Edit.AddToLast("pages", "c.html"));
-            Assert.Equal("a.html|0#b.html|5#c.html|5", Edit.GetSourceSort("pages"));
+            Assert.Equal("a.html|0#b.html|5#c.html|6", Edit.GetSourceSort("pages"));
             Assert.True(Edit.DeletePage("pages", "A.html"));
-            Assert.Equal("b.html|5#c.html|5", Edit.GetSourceSort("pages"));
+            Assert.Equal("b.html|5#c.html|6", Edit.GetSourceSort("pages"));
             Assert.True(Edit.AddToLast("empty", "a.html"));
             Assert.Equal("a.html|0", Edit.GetSourceSort("empty"));
         }

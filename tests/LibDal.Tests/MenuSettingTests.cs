@@ -99,6 +99,15 @@ namespace LibDal.Tests
             Menu.AddUser("0002", "Bob", "pw2", out string bob);
             Assert.Equal(new[] { "1", "2" }, new[] { ann, bob });
             Assert.Equal("Bob", Menu.CheckUser("0002", "pw2"));
+            // Passwords are salted: the same password is stored twice differently, never as its MD5.
+            Menu.AddUser("0004", "Cy", "pw2", out _);
+            string[] stored = Column(Menu.GetUserAll(), "password");
+            Assert.NotEqual(stored[1], stored[2]);
+            Assert.DoesNotContain("6D5779B9B85BD4F11E44C9772E0DE602", stored);
+            Assert.Equal("Cy", Menu.CheckUser("0004", "pw2"));
+            Assert.True(Menu.DeleteUser(3));
+            Sql(Menu.GetDb(), "update usertable set password = '6D5779B9B85BD4F11E44C9772E0DE602' where id = 2");
+            Assert.Equal("Bob", Menu.CheckUser("0002", "pw2")); // an older file's MD5 still checks
             Assert.True(Menu.UpdateUserPassword(2, "pw2", "new"));
             Assert.Equal("Bob", Menu.CheckUser("0002", "new"));
             Assert.True(Menu.UpdateUser(2, "0003", "Bob B"));
