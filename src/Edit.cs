@@ -434,8 +434,7 @@ namespace LibDal
             }
             try
             {
-                string sql = "";
-                sql += " select * from pagesource where folder = @folder ";
+                string sql = " select * from pagesource where folder = @folder ";
                 SQLiteCommand command = new SQLiteCommand(sql, GetDb());
                 command.Parameters.AddWithValue("@folder", folder);
                 SQLiteDataAdapter adapter = new SQLiteDataAdapter(command);

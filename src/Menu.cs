@@ -428,8 +428,7 @@ namespace LibDal
                     return false;
                 }
 
-                string sql = "";
-                sql += " insert into datamenu(MenuID,MenuName,MenuNameEn,MenuUnit,MenuPrice,MenuDescription,MenuStuffs,MenuAssistant," +
+                string sql = " insert into datamenu(MenuID,MenuName,MenuNameEn,MenuUnit,MenuPrice,MenuDescription,MenuStuffs,MenuAssistant," +
                        " MenuTaste,MenuImage,MenuVisible,printer,defaultNumber,increase) values(@MenuID,@MenuName,@MenuNameEn,@MenuUnit,@MenuPrice," +
                        "@MenuDescription,@MenuStuffs,@MenuAssistant,@MenuTaste," + (MenuImage != null ? "@MenuImage" : "null") + ",'" +
                        (MenuVisible ? "True" : "False") + "','" + printer.ToString() + "'," + defaultNumber.ToString(CultureInfo.InvariantCulture) + "," + increase.ToString(CultureInfo.InvariantCulture) + ") ; ";
@@ -686,8 +685,7 @@ namespace LibDal
             {
                 // The header and its details are written together or not at all.
                 tran = GetDb().BeginTransaction();
-                string sql = "";
-                sql += " insert into MenuRecord(machinename,posttime,state,deskid,userid,personnumber) values(@machineName,'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','0',@deskid,@userid,@personnumber) ; ;  select last_insert_rowid(); ";
+                string sql = " insert into MenuRecord(machinename,posttime,state,deskid,userid,personnumber) values(@machineName,'" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','0',@deskid,@userid,@personnumber) ; ;  select last_insert_rowid(); ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@machineName", machineName);
                 AddParam(dCMD, "@deskid", deskid);
@@ -748,8 +746,7 @@ namespace LibDal
             {
                 // The payment and its records are written together or not at all.
                 tran = GetDb().BeginTransaction();
-                string sql = "";
-                sql += " insert into pay(paytime,deskid,userid,pay) values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',@deskid,@userid," + ToNumber(pay) + ") ;  select last_insert_rowid(); ";
+                string sql = " insert into pay(paytime,deskid,userid,pay) values('" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "',@deskid,@userid," + ToNumber(pay) + ") ;  select last_insert_rowid(); ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@deskid", deskid);
                 AddParam(dCMD, "@userid", userid);
@@ -837,8 +834,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " select count(*) from device where machinename = @machineName ";
+                string sql = " select count(*) from device where machinename = @machineName ";
                 DataSet dsd = new DataSet();
                 SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMDd, "@machineName", machineName);
@@ -925,8 +921,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " update device set postCount = postCount + 1 where machinename = @machineName; ";
+                string sql = " update device set postCount = postCount + 1 where machinename = @machineName; ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@machineName", machineName);
                 if (GetDb().State != System.Data.ConnectionState.Open)
@@ -950,8 +945,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " update device set updateTime = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "' where machinename = @machineName; ";
+                string sql = " update device set updateTime = '" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "' where machinename = @machineName; ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@machineName", machineName);
                 if (GetDb().State != System.Data.ConnectionState.Open)
@@ -1220,8 +1214,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " select count(*) from PrinterSetting where printername = @printername ";
+                string sql = " select count(*) from PrinterSetting where printername = @printername ";
                 DataSet dsd = new DataSet();
                 SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMDd, "@printername", printername);
@@ -1260,8 +1253,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = "update PrinterSetting set printername = @printername,printeraddress = @printeraddress,printerdevice = @printerdevice,printbar = @printbar,state = @state where id = " + id.ToString() + " ";
+                string sql = "update PrinterSetting set printername = @printername,printeraddress = @printeraddress,printerdevice = @printerdevice,printbar = @printbar,state = @state where id = " + id.ToString() + " ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@printername", printername);
                 AddParam(dCMD, "@printeraddress", printeraddress);
@@ -1311,8 +1303,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " update test set testvalue = @value where testname = 'test1'; ";
+                string sql = " update test set testvalue = @value where testname = 'test1'; ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@value", value);
                 if (GetDb().State != System.Data.ConnectionState.Open)
@@ -1582,8 +1573,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " select count(*) from desktypetable where desktypename = @desktypename ";
+                string sql = " select count(*) from desktypetable where desktypename = @desktypename ";
                 DataSet dsd = new DataSet();
                 SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMDd, "@desktypename", desktypename);
@@ -1618,8 +1608,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = "update desktypetable set desktypename = @desktypename,orderid = " + orderid.ToString() + " where id = " + id.ToString() + " ";
+                string sql = "update desktypetable set desktypename = @desktypename,orderid = " + orderid.ToString() + " where id = " + id.ToString() + " ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@desktypename", desktypename);
                 if (GetDb().State != System.Data.ConnectionState.Open)
@@ -1731,8 +1720,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " select count(*) from desktable where deskid = @deskid ";
+                string sql = " select count(*) from desktable where deskid = @deskid ";
                 DataSet dsd = new DataSet();
                 SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMDd, "@deskid", deskid);
@@ -1768,8 +1756,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = "update desktable set deskid = @deskid,deskname = @deskname, desktype = " + desktype.ToString() + " , orderid = " + orderid.ToString() + " where id = " + id.ToString() + " ";
+                string sql = "update desktable set deskid = @deskid,deskname = @deskname, desktype = " + desktype.ToString() + " , orderid = " + orderid.ToString() + " where id = " + id.ToString() + " ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@deskid", deskid);
                 AddParam(dCMD, "@deskname", deskname);
@@ -1796,8 +1783,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = "update desktable set state = @state ,personnumber = " + personnumber.ToString() + "  where id = " + id.ToString() + " ";
+                string sql = "update desktable set state = @state ,personnumber = " + personnumber.ToString() + "  where id = " + id.ToString() + " ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@state", state);
                 if (GetDb().State != System.Data.ConnectionState.Open)
@@ -1925,8 +1911,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = " select count(*) from usertable where userid = @userid ";
+                string sql = " select count(*) from usertable where userid = @userid ";
                 DataSet dsd = new DataSet();
                 SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMDd, "@userid", userid);
@@ -1971,8 +1956,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = "update usertable set password = '" + HashPassword(password) + "'  where id = " + id.ToString() + " ";
+                string sql = "update usertable set password = '" + HashPassword(password) + "'  where id = " + id.ToString() + " ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 if (GetDb().State != System.Data.ConnectionState.Open)
                     GetDb().Open();
@@ -1997,8 +1981,7 @@ namespace LibDal
 
             try
             {
-                string sql = "";
-                sql = "update usertable set userid = @userid, username = @username where id = " + id.ToString() + " ";
+                string sql = "update usertable set userid = @userid, username = @username where id = " + id.ToString() + " ";
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@userid", userid);
                 AddParam(dCMD, "@username", username);
