@@ -35,8 +35,7 @@ namespace LibDal
             //编码方式  
             stringBuilder.UseUTF16Encoding = true;
 
-            string sqliteConnectionString = stringBuilder.ConnectionString;
-            return sqliteConnectionString;
+            return stringBuilder.ConnectionString;
         }
 
         //尝试获取一个有效的数据库连接
@@ -461,7 +460,7 @@ namespace LibDal
                 if (MenuImage != null)
                 {
                     SQLiteParameter parameter = new SQLiteParameter("@MenuImage", System.Data.DbType.Binary);
-                    parameter.Value = (System.Byte[])(MenuImage);
+                    parameter.Value = MenuImage;
                     dCMD.Parameters.Add(parameter);
                 }
                 dCMD.ExecuteNonQuery();
@@ -542,7 +541,7 @@ namespace LibDal
                 if (MenuImage != null)
                 {
                     SQLiteParameter parameter = new SQLiteParameter("@MenuImage", System.Data.DbType.Binary);
-                    parameter.Value = (System.Byte[])(MenuImage);
+                    parameter.Value = MenuImage;
                     dCMD.Parameters.Add(parameter);
                 }
                 dCMD.ExecuteNonQuery();
@@ -691,8 +690,7 @@ namespace LibDal
                 AddParam(dCMD, "@deskid", deskid);
                 AddParam(dCMD, "@userid", userid);
                 AddParam(dCMD, "@personnumber", personnumber);
-                int recordId = -1;
-                recordId = int.Parse(dCMD.ExecuteScalar().ToString());
+                int recordId = int.Parse(dCMD.ExecuteScalar().ToString());
 
                 sql = "";
                 bool havedetail = false;
@@ -750,8 +748,7 @@ namespace LibDal
                 SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
                 AddParam(dCMD, "@deskid", deskid);
                 AddParam(dCMD, "@userid", userid);
-                int recordId = -1;
-                recordId = int.Parse(dCMD.ExecuteScalar().ToString());
+                int recordId = int.Parse(dCMD.ExecuteScalar().ToString());
 
                 sql = "";
                 foreach (string s in recordids)
@@ -2299,33 +2296,36 @@ namespace LibDal
         /// <summary>
         /// A salted PBKDF2 (SHA-256) hash, stored as hex salt and hash joined by '$'.
         /// </summary>
-        private static string HashPassword(string plantext)
+        private static string HashPassword(string plainText)
         {
             byte[] salt = RandomNumberGenerator.GetBytes(16);
-            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(plantext), salt, 100000, HashAlgorithmName.SHA256, 32);
-            return Convert.ToHexString(salt) + "$" + Convert.ToHexString(hash);
+            return Convert.ToHexString(salt) + "$" + Convert.ToHexString(DeriveHash(plainText, salt));
         }
 
         /// <summary>
         /// Checks a password against a HashPassword value, or against an unsalted MD5 hash that
         /// an older file still holds.
         /// </summary>
-        private static bool CheckPassword(string plantext, string stored)
+        private static bool CheckPassword(string plainText, string stored)
         {
             string[] parts = stored.Split('$');
             if (parts.Length != 2)
-                return stored.ToUpper() == GetMd5(plantext).ToUpper();
-            byte[] hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(plantext), Convert.FromHexString(parts[0]), 100000, HashAlgorithmName.SHA256, 32);
-            return CryptographicOperations.FixedTimeEquals(hash, Convert.FromHexString(parts[1]));
+                return stored.ToUpper() == GetMd5(plainText).ToUpper();
+            return CryptographicOperations.FixedTimeEquals(DeriveHash(plainText, Convert.FromHexString(parts[0])), Convert.FromHexString(parts[1]));
         }
 
-        private static string GetMd5(string plantext)
+        private static byte[] DeriveHash(string plainText, byte[] salt)
+        {
+            return Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(plainText), salt, 100000, HashAlgorithmName.SHA256, 32);
+        }
+
+        private static string GetMd5(string plainText)
         {
             //初始化待加密字符串的byte[]数组  
-            byte[] bytes = Encoding.Default.GetBytes(plantext);
+            byte[] bytes = Encoding.Default.GetBytes(plainText);
             MD5 md5 = new MD5CryptoServiceProvider();
-            byte[] ret32 = md5.ComputeHash(bytes);
-            return BitConverter.ToString(ret32).Replace("-", "");
+            byte[] hash = md5.ComputeHash(bytes);
+            return BitConverter.ToString(hash).Replace("-", "");
         }
     }
 }
