@@ -805,16 +805,16 @@ namespace LibDal
 
         public static string getDeskState(string deskId)
         {
-            string sqlCount = " select state from desktable where deskid = @deskId ";
-            SQLiteCommand dCMDCount = new SQLiteCommand(sqlCount, GetDb());
-            AddParam(dCMDCount, "@deskId", deskId);
-            SQLiteDataAdapter dAdapterCount = new SQLiteDataAdapter(dCMDCount);
-            DataSet dsCount = new DataSet();
-            dAdapterCount.Fill(dsCount);
+            string sql = " select state from desktable where deskid = @deskId ";
+            SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
+            AddParam(dCMD, "@deskId", deskId);
+            SQLiteDataAdapter dAdapter = new SQLiteDataAdapter(dCMD);
+            DataSet ds = new DataSet();
+            dAdapter.Fill(ds);
             string ret = "9";
-            if (dsCount.Tables[0].Rows.Count > 0)
+            if (ds.Tables[0].Rows.Count > 0)
             {
-                ret = dsCount.Tables[0].Rows[0][0].ToString();
+                ret = ds.Tables[0].Rows[0][0].ToString();
             }
             GetDb().Close();
             return ret;
@@ -832,12 +832,12 @@ namespace LibDal
             try
             {
                 string sql = " select count(*) from device where machinename = @machineName ";
-                DataSet dsd = new DataSet();
-                SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
-                AddParam(dCMDd, "@machineName", machineName);
-                SQLiteDataAdapter dAdapterd = new SQLiteDataAdapter(dCMDd);
-                dAdapterd.Fill(dsd);
-                if (dsd != null && dsd.Tables[0].Rows.Count > 0 && dsd.Tables[0].Rows[0][0].ToString() == "0")
+                DataSet dsCount = new DataSet();
+                SQLiteCommand dCMDCount = new SQLiteCommand(sql, GetDb());
+                AddParam(dCMDCount, "@machineName", machineName);
+                SQLiteDataAdapter dAdapterCount = new SQLiteDataAdapter(dCMDCount);
+                dAdapterCount.Fill(dsCount);
+                if (dsCount != null && dsCount.Tables[0].Rows.Count > 0 && dsCount.Tables[0].Rows[0][0].ToString() == "0")
                 {
                     sql = "insert into device(machinename,updateTime,postCount) values(@machineName,null,0) ;";
                     SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
@@ -1212,12 +1212,12 @@ namespace LibDal
             try
             {
                 string sql = " select count(*) from PrinterSetting where printername = @printername ";
-                DataSet dsd = new DataSet();
-                SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
-                AddParam(dCMDd, "@printername", printername);
-                SQLiteDataAdapter dAdapterd = new SQLiteDataAdapter(dCMDd);
-                dAdapterd.Fill(dsd);
-                if (dsd != null && dsd.Tables[0].Rows.Count > 0 && dsd.Tables[0].Rows[0][0].ToString() == "0")
+                DataSet dsCount = new DataSet();
+                SQLiteCommand dCMDCount = new SQLiteCommand(sql, GetDb());
+                AddParam(dCMDCount, "@printername", printername);
+                SQLiteDataAdapter dAdapterCount = new SQLiteDataAdapter(dCMDCount);
+                dAdapterCount.Fill(dsCount);
+                if (dsCount != null && dsCount.Tables[0].Rows.Count > 0 && dsCount.Tables[0].Rows[0][0].ToString() == "0")
                 {
                     sql = "insert into PrinterSetting(printername,printeraddress,printerdevice,printbar,state) values(@printername,@printeraddress,@printerdevice,@printbar,@state) ; select last_insert_rowid();";
                     SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
@@ -1571,12 +1571,12 @@ namespace LibDal
             try
             {
                 string sql = " select count(*) from desktypetable where desktypename = @desktypename ";
-                DataSet dsd = new DataSet();
-                SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
-                AddParam(dCMDd, "@desktypename", desktypename);
-                SQLiteDataAdapter dAdapterd = new SQLiteDataAdapter(dCMDd);
-                dAdapterd.Fill(dsd);
-                if (dsd != null && dsd.Tables[0].Rows.Count > 0 && dsd.Tables[0].Rows[0][0].ToString() == "0")
+                DataSet dsCount = new DataSet();
+                SQLiteCommand dCMDCount = new SQLiteCommand(sql, GetDb());
+                AddParam(dCMDCount, "@desktypename", desktypename);
+                SQLiteDataAdapter dAdapterCount = new SQLiteDataAdapter(dCMDCount);
+                dAdapterCount.Fill(dsCount);
+                if (dsCount != null && dsCount.Tables[0].Rows.Count > 0 && dsCount.Tables[0].Rows[0][0].ToString() == "0")
                 {
                     sql = "insert into desktypetable(desktypename,orderid) values(@desktypename," + orderid.ToString() + ") ; select last_insert_rowid();";
                     SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
@@ -1718,12 +1718,12 @@ namespace LibDal
             try
             {
                 string sql = " select count(*) from desktable where deskid = @deskid ";
-                DataSet dsd = new DataSet();
-                SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
-                AddParam(dCMDd, "@deskid", deskid);
-                SQLiteDataAdapter dAdapterd = new SQLiteDataAdapter(dCMDd);
-                dAdapterd.Fill(dsd);
-                if (dsd != null && dsd.Tables[0].Rows.Count > 0 && dsd.Tables[0].Rows[0][0].ToString() == "0")
+                DataSet dsCount = new DataSet();
+                SQLiteCommand dCMDCount = new SQLiteCommand(sql, GetDb());
+                AddParam(dCMDCount, "@deskid", deskid);
+                SQLiteDataAdapter dAdapterCount = new SQLiteDataAdapter(dCMDCount);
+                dAdapterCount.Fill(dsCount);
+                if (dsCount != null && dsCount.Tables[0].Rows.Count > 0 && dsCount.Tables[0].Rows[0][0].ToString() == "0")
                 {
                     sql = "insert into desktable(deskid,deskname,desktype,orderid,state,personnumber) values(@deskid,@deskname," + desktype + "," + orderid.ToString() + ",'9','0') ; select last_insert_rowid();";
                     SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
@@ -1909,12 +1909,12 @@ namespace LibDal
             try
             {
                 string sql = " select count(*) from usertable where userid = @userid ";
-                DataSet dsd = new DataSet();
-                SQLiteCommand dCMDd = new SQLiteCommand(sql, GetDb());
-                AddParam(dCMDd, "@userid", userid);
-                SQLiteDataAdapter dAdapterd = new SQLiteDataAdapter(dCMDd);
-                dAdapterd.Fill(dsd);
-                if (dsd != null && dsd.Tables[0].Rows.Count > 0 && dsd.Tables[0].Rows[0][0].ToString() == "0")
+                DataSet dsCount = new DataSet();
+                SQLiteCommand dCMDCount = new SQLiteCommand(sql, GetDb());
+                AddParam(dCMDCount, "@userid", userid);
+                SQLiteDataAdapter dAdapterCount = new SQLiteDataAdapter(dCMDCount);
+                dAdapterCount.Fill(dsCount);
+                if (dsCount != null && dsCount.Tables[0].Rows.Count > 0 && dsCount.Tables[0].Rows[0][0].ToString() == "0")
                 {
                     sql = "insert into usertable(userid, username, password) values(@userid,@username,'" + HashPassword(password) + "') ; select last_insert_rowid();";
                     SQLiteCommand dCMD = new SQLiteCommand(sql, GetDb());
