@@ -68,8 +68,7 @@ namespace LibDal
                 {
                     if (s.StartsWith("data source", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        string filename = s.Substring(p + 1);
-                        return filename;
+                        return s.Substring(p + 1);
                     }
                 }
             }
@@ -93,21 +92,20 @@ namespace LibDal
             // returned as it is.
             if (sqliteConnection == null || GetSqliteFile().ToUpper() != (DBFolder + (DBFolder.Substring(DBFolder.Length - 1, 1) == "\\" ? "" : "\\") + "Edit").ToUpper())
             {
-                string dbPath = "";
                 // A backslash is added only when DBFolder lacks one, so D:\work and D:\work\ both
                 // give D:\work\Edit.
-                dbPath =  DBFolder + (DBFolder.Substring(DBFolder.Length-1,1) == "\\" ?"":"\\") + "Edit";
-                bool flag = false;
-                // flag marks a file created just now, so the schema step runs only for a brand-new
-                // file and an existing file gets no table creation.
+                string dbPath = DBFolder + (DBFolder.Substring(DBFolder.Length-1,1) == "\\" ?"":"\\") + "Edit";
+                bool isNewFile = false;
+                // isNewFile marks a file created just now, so the schema step runs only for a
+                // brand-new file and an existing file gets no table creation.
                 if (!File.Exists(dbPath))
                 {
-                    flag = true;
+                    isNewFile = true;
                     SQLiteConnection.CreateFile(dbPath);
                 }
                 sqliteConnection = new SQLiteConnection(CreateSQLiteConnectionString(dbPath, null));
 
-                if (flag)
+                if (isNewFile)
                 {
                     // Both CREATE statements run as one command; the connection is opened only for
                     // it and closed afterwards, so callers receive it closed.
@@ -117,8 +115,8 @@ namespace LibDal
                     {
                         sqliteConnection.Open();
                     }
-                    SQLiteCommand command3 = new SQLiteCommand(sql, sqliteConnection);
-                    command3.ExecuteNonQuery();
+                    SQLiteCommand command = new SQLiteCommand(sql, sqliteConnection);
+                    command.ExecuteNonQuery();
                     if (sqliteConnection.State == ConnectionState.Open)
                     {
                         sqliteConnection.Close();
@@ -167,8 +165,7 @@ namespace LibDal
                 command.Parameters.AddWithValue("@pagename", pagename);
                 command.Parameters.AddWithValue("@navname", navname);
                 command.Parameters.AddWithValue("@navtext", navtext);
-                object oo = command.ExecuteScalar();
-                 newId = Convert.ToInt32(oo);
+                newId = Convert.ToInt32(command.ExecuteScalar());
                  GetDb().Close();
                 
                 return true;
@@ -476,7 +473,7 @@ namespace LibDal
         {
             string str = GetSourceSort(folder);
             string newStr = "";
-            bool flag = false;
+            bool found = false;
             if (str != null && str != "")
             {
                 foreach (string s1 in str.Split(new char[] { '#' }))
@@ -490,13 +487,13 @@ namespace LibDal
                         if (filename.ToUpper() == ss[0].ToUpper())
                         {
                             ss[1] = sortId.ToString();
-                            flag = true;
+                            found = true;
                         }
                         newStr += (newStr != "" ? "#" : "") + String.Join("|", ss);
                     }
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 newStr += (newStr != "" ? "#" : "") + filename + "|" + sortId;
             }

@@ -44,8 +44,7 @@ namespace LibDal
                 builder.Password = password;
             builder.PageSize = 4096;
             builder.UseUTF16Encoding = true;
-            string connectionString = builder.ConnectionString;
-            return connectionString;
+            return builder.ConnectionString;
         }
 
 
